@@ -5,29 +5,6 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
 
-/// <summary>
-/// Game flow states; Update and FixedUpdate switch on the current value, and several states only
-/// wait for a FixedUpdate lerp to reach 100% before moving on.
-/// </summary>
-public enum Stage
-{
-    MainMenu,
-    StartingFromMenu,
-    CreatingNext,
-    MovingNext,
-    MovingBoth,
-    MoveEnded,
-    FirstTapping,
-    SecondTapping,
-    RotatingStick,
-    MovingHero,
-    HeroDying,
-    Started,
-    Ended
-}
-
-public delegate void OneParamAction(string param);
-public delegate void VoidAction();
 public class BlockGenerator : MonoBehaviour 
 {
     #region fields
