@@ -36,6 +36,7 @@ namespace UnityEngine
         private static readonly List<Routine> routines = new List<Routine>();
         private static readonly Dictionary<string, MethodInfo> methods = new Dictionary<string, MethodInfo>();
         private static long frame;
+        private static Button clicked;
 
         public static bool IsLoaded { get; private set; }
         public static double Now { get { return frame * FrameTime; } }
@@ -52,6 +53,7 @@ namespace UnityEngine
             invokes.Clear();
             routines.Clear();
             frame = 0;
+            clicked = null;
             IsLoaded = false;
             EventSystem.current = null;
         }
@@ -79,6 +81,12 @@ namespace UnityEngine
             }
             Send("FixedUpdate");
             Send("Update");
+            if (clicked != null)
+            {
+                Button button = clicked;
+                clicked = null;
+                button.onClick.Invoke();
+            }
             RunInvokes();
             RunRoutines();
             RunAnimators();
@@ -95,7 +103,7 @@ namespace UnityEngine
 
         /// <summary>
         /// Presses a button active in the hierarchy and interactable: it is selected for a frame with
-        /// the mouse down, then its listeners run. Returns false when it cannot be pressed.
+        /// the mouse down, whose listeners run after Update. Returns false when it cannot be pressed.
         /// </summary>
         public static bool Click(Button button)
         {
@@ -104,8 +112,8 @@ namespace UnityEngine
                 return false;
             }
             EventSystem.current.currentSelectedGameObject = button.gameObject;
+            clicked = button;
             Tap();
-            button.onClick.Invoke();
             EventSystem.current.currentSelectedGameObject = null;
             return true;
         }
