@@ -73,13 +73,14 @@ public class UIManager : MonoBehaviour {
     private float timeSinceLastFullAdShow = -1000.0f;
 
     /// <summary>
-    /// Slides the bottom panel away and hides the banner; bannerViewAd is only made when ads are
-    /// enabled, so this expects ads on.
+    /// Slides the bottom panel away and hides the banner, which is only made when ads were on at
+    /// launch.
     /// </summary>
     public void DonationIsMade() {
         botGUIPanel.GetComponent<Animator>().Play("BotGUIPanel_Down");
         isQuestShown = false;
-        bannerViewAd.Hide();
+        if (bannerViewAd != null)
+            bannerViewAd.Hide();
     }
 
     private void Awake() {
