@@ -15,7 +15,7 @@ public class Statistic
     private bool _isAdvertisementDisabled = false;
     private bool _isSoundOn = true;
 
-    private string _language = string.Empty;
+    private string _language = "English";
     private List<int> _boughtHeroesId = new List<int>();
     private List<int> _completedTasks = new List<int>();
     private List<int> _currentTasks = new List<int>();
