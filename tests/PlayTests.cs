@@ -119,9 +119,10 @@ public class PlayTests
         game.Drop(1);
         Vector3 from = Scene.Find<Transform>("Hero").position;
         game.Drop(-1);
+        int coins = Statistic.statistic.CoinsCount;
         game.Click("resurrectButton");
 
-        Assert.Equal(150, Statistic.statistic.CoinsCount);
+        Assert.Equal(coins - 50, Statistic.statistic.CoinsCount);
         Assert.Equal(Stage.FirstTapping, game.Generator.CurrentStage);
         Assert.Equal(from.x, Scene.Find<Transform>("Hero").position.x);
         Assert.Equal("1", Launch.Text("score").text);
