@@ -74,7 +74,7 @@ public static class Program
     private static void Show(BlockGenerator generator)
     {
         Console.WriteLine("== screen (stage " + generator.CurrentStage + ") ==");
-        foreach (Text text in Engine.FindAll<Text>(false).Where(t => t.transform.parent == null || t.transform.parent.GetComponent<Button>() == null))
+        foreach (Text text in Engine.FindAll<Text>(false).Where(t => !t.name.EndsWith("Label")))
         {
             Console.WriteLine("text " + text.name + ": " + text.text);
         }

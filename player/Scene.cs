@@ -46,7 +46,7 @@ public static class Scene
         donatePanel.position = new Vector3(0, -10, 0);
         uiFields["questPanel"] = questPanel;
         uiFields["donatePanel"] = donatePanel;
-        GameObject mark = MakeUi("exclamationMark", null, typeof(Text));
+        GameObject mark = MakeUi("exclamationMark", Find<Button>("questButton").transform, typeof(Text));
         mark.GetComponent<Text>().text = "!";
         uiFields["exclamationMark"] = mark;
         uiFields["soundOnIcon"] = soundOn;
@@ -103,8 +103,8 @@ public static class Scene
             MakeTask<TopDownStickRowTask>(holder, 6, 30, true, new List<int> { 2 }, "countToComplete", 2),
             MakeTask<BestScoreTask>(holder, 7, 25, true, null, "countToComplete", 10, "minScoreToAdd", 3),
             MakeTask<PerfectRowTask>(holder, 8, 5, false, null, "countToComplete", 2),
-            MakeTask<AlmostDeadRow>(holder, 9, 5, false, null, "countToComplete", 1),
-            MakeTask<TopDownStickRowTask>(holder, 10, 5, false, null, "countToComplete", 1),
+            MakeTask<AlmostDeadRow>(holder, 9, 5, false, null, "countToComplete", 3),
+            MakeTask<TopDownStickRowTask>(holder, 10, 5, false, null, "countToComplete", 3),
         };
         Set(manager, "tasks", tasks, "currentTasksContainer", lines);
         return manager;
