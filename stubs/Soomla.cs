@@ -19,36 +19,24 @@ namespace Soomla.Store
     {
         public PurchaseWithMarket(string productId, double price)
         {
-            ProductId = productId;
-            Price = price;
         }
-
-        public string ProductId { get; private set; }
-        public double Price { get; private set; }
     }
 
     public class PurchasableVirtualItem
     {
         public PurchasableVirtualItem(string name, string description, string itemId, PurchaseWithMarket purchaseType)
         {
-            Name = name;
             ItemId = itemId;
-            PurchaseType = purchaseType;
         }
 
-        public string Name { get; private set; }
         public string ItemId { get; private set; }
-        public PurchaseWithMarket PurchaseType { get; private set; }
     }
 
     public class VirtualCurrency
     {
         public VirtualCurrency(string name, string description, string itemId)
         {
-            ItemId = itemId;
         }
-
-        public string ItemId { get; private set; }
     }
 
     public class VirtualGood : PurchasableVirtualItem
@@ -73,10 +61,7 @@ namespace Soomla.Store
             string currencyItemId, PurchaseWithMarket purchaseType)
             : base(name, description, itemId, purchaseType)
         {
-            CurrencyAmount = currencyAmount;
         }
-
-        public int CurrencyAmount { get; private set; }
     }
 
     public class VirtualCategory

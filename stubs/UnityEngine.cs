@@ -38,18 +38,13 @@ namespace UnityEngine
             return (T)(Object)clone.Components[source.Components.IndexOf(component)];
         }
 
+        /// <summary>
+        /// Removes just that component from its object.
+        /// </summary>
         public static void DestroyImmediate(Object obj)
         {
-            Component component = obj as Component;
-            if (component != null)
-            {
-                component.gameObject.Components.Remove(component);
-            }
-            else
-            {
-                ((GameObject)obj).SetActive(false);
-                Engine.Objects.Remove((GameObject)obj);
-            }
+            Component component = (Component)obj;
+            component.gameObject.Components.Remove(component);
         }
     }
 
@@ -521,10 +516,9 @@ namespace UnityEngine
     {
         public float volume = 1;
         public bool mute;
-        public bool isPlaying { get; private set; }
 
-        public void Play() { isPlaying = true; }
-        public void Stop() { isPlaying = false; }
+        public void Play() { }
+        public void Stop() { }
         public void PlayOneShot(AudioClip clip, float volumeScale = 1) { }
     }
 
@@ -563,12 +557,6 @@ namespace UnityEngine
         public void SetBool(string name, bool value)
         {
             Bools[name] = value;
-        }
-
-        public bool GetBool(string name)
-        {
-            bool value;
-            return Bools.TryGetValue(name, out value) && value;
         }
 
         internal override Component Copy()
