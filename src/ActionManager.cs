@@ -1,3 +1,7 @@
+/// <summary>
+/// Game flow states; Update and FixedUpdate switch on the current value, and several states only
+/// wait for a FixedUpdate lerp to reach 100% before moving on.
+/// </summary>
 public enum Stage {
 	MainMenu,
 	Started,
