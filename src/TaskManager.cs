@@ -30,6 +30,8 @@ public class TaskManager : MonoBehaviour {
 		foreach(var field in currentTasksContainer) {
 			var task = field.GetComponentInChildren<Task>();
 
+			if(task == null) continue;
+
 			field.GetComponentInChildren<Text>().text = string.Format("{0} <color=\"#FFD952\">+{1}</color>", task.Description, task.Reward);
 		}
 	}

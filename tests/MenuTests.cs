@@ -110,10 +110,11 @@ public class MenuTests
         Assert.Equal(coins + 10 + 20 + 15, Statistic.statistic.CoinsCount);
         Assert.Equal(new[] { 0, 1, 2 }, Statistic.statistic.CompletedTasks.OrderBy(i => i));
         Assert.Equal("BotGUIPanel_Up", Scene.Find<Animator>("botGUIPanel").State);
+        game.Click("langButton"); // while the lines wait for their new tasks
         game.Wait(1.6);
         Assert.DoesNotContain(Statistic.statistic.CurrentTasks, id => id <= 2);
         Assert.Contains("<CompletedTasks>2</CompletedTasks>", Saved(game));
-        Assert.DoesNotContain("+10<", Launch.Text("questLine1Text").text);
+        Assert.Matches("[а-я]", Launch.Text("questLine1Text").text);
         game.Click("questButton");
         Assert.Equal("BotGUIPanel_Down", Scene.Find<Animator>("botGUIPanel").State);
     }
