@@ -96,7 +96,9 @@ public class TaskManager : MonoBehaviour {
 		if(Statistic.statistic.CurrentTasks.Count == 0) {
 			Debug.Log(currentTasksContainer.Count);
 			for(var i = 0; i < currentTasksContainer.Count; i++) {
-				Statistic.statistic.CurrentTasks.Add(GetTask().Id);
+				var newTask = GetTask();
+				// -1, an id no task has, leaves the line empty when fewer tasks can be offered.
+				Statistic.statistic.CurrentTasks.Add(newTask != null ? newTask.Id : -1);
 			}
 		}
 
@@ -127,6 +129,11 @@ public class TaskManager : MonoBehaviour {
 	}
 
 	void SetTaskToContainer(GameObject field, Task task) {
+		if(task == null) {
+			field.GetComponentInChildren<Text>().text = string.Empty;
+			return;
+		}
+
 		var instace = Instantiate<Task>(task).gameObject;
 		instace.transform.parent = field.transform;
 
@@ -139,7 +146,8 @@ public class TaskManager : MonoBehaviour {
 
 		var newTask = GetTask();
 
-		Statistic.statistic.CurrentTasks[index] = newTask.Id;
+		// With no task left to offer, the line stays empty (-1).
+		Statistic.statistic.CurrentTasks[index] = newTask != null ? newTask.Id : -1;
 		SetTaskToContainer(panel, newTask);
 		// Saved only after the swap, so the reward and completion aren't persisted until then.
 		Statistic.Save(null);

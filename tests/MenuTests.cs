@@ -120,6 +120,32 @@ public class MenuTests
     }
 
     [Fact]
+    public void AClaimedQuestLeavesItsLineEmptyWhenNoOtherTaskCanBeOffered()
+    {
+        Launch game = new Launch(null, () =>
+        {
+            Statistic.statistic.CompletedTasks.AddRange(Enumerable.Range(0, 8));
+            Statistic.statistic.MaxScore = 10;
+            Statistic.statistic.CurrentTasks.AddRange(new[] { 8, 9, 10 }); // the repeatable ones
+        });
+        game.DropPerfect();
+        game.DropPerfect();
+        game.Drop(-1);
+        game.Click("menuButton");
+        int coins = Statistic.statistic.CoinsCount;
+        game.Click("questButton");
+        game.Wait(1.6);
+        Assert.Equal(coins + 5, Statistic.statistic.CoinsCount);
+        Assert.Equal(new[] { -1, 9, 10 }, Statistic.statistic.CurrentTasks);
+        Assert.Equal("", Launch.Text("questLine1Text").text);
+        Assert.Contains("<CompletedTasks>8</CompletedTasks>", Saved(game));
+
+        new Launch(game.SaveDir);
+        Assert.Equal("", Launch.Text("questLine1Text").text);
+        Assert.StartsWith("Land on", Launch.Text("questLine2Text").text);
+    }
+
+    [Fact]
     public void ATaskIsOfferedOnlyOnceItsPrerequisitesAndScoreWindowAllowIt()
     {
         new Launch();
