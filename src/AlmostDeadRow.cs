@@ -26,6 +26,12 @@ public class AlmostDeadRow : Task
 		generator.AlmostDeadTap += AddCount;
 	}
 
+	void OnDestroy ()
+	{
+		generator.BasicTap -= ResetCount;
+		generator.AlmostDeadTap -= AddCount;
+	}
+
 	public override bool CanAdd()
 	{
 		return base.CanAdd ();

@@ -28,6 +28,11 @@ public class PerfectRowTask : Task {
 		generator.PerfectTap += AddCount;
 	}
 
+	void OnDestroy() {
+		generator.ResetCombo -= ResetCount;
+		generator.PerfectTap -= AddCount;
+	}
+
 	#region implemented abstract members of Task
 
 	public override bool CanAdd ()

@@ -29,6 +29,12 @@ public class TopDownStickRowTask : Task {
 		generator.TopDownStickTap += AddCount;
 	}
 
+	void OnDestroy() {
+		generator.ResetScore -= ResetCount;
+		generator.DownGrowingTap -= ResetCount;
+		generator.TopDownStickTap -= AddCount;
+	}
+
 	#region implemented abstract members of Task
 
 	public override bool CanAdd ()

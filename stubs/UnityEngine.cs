@@ -38,12 +38,13 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// Removes just that component from its object.
+        /// Removes just that component from its object and sends it OnDestroy.
         /// </summary>
         public static void DestroyImmediate(Object obj)
         {
             Component component = (Component)obj;
             component.gameObject.Components.Remove(component);
+            Engine.Call(component, "OnDestroy");
         }
     }
 
