@@ -195,6 +195,7 @@ public class UIManager : MonoBehaviour {
     }
 
     private void HandleInterstitialClosed(object sender, System.EventArgs args) {
+        interstitialAd.Destroy();
         RequestInterstitialAd();
     }
 

@@ -57,6 +57,11 @@ namespace GoogleMobileAds.Api
             return loaded;
         }
 
+        public void Destroy()
+        {
+            Console.WriteLine("[ads] interstitial destroyed");
+        }
+
         public void Show()
         {
             Console.WriteLine("[ads] interstitial shown");
