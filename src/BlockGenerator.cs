@@ -278,8 +278,8 @@ public class BlockGenerator : MonoBehaviour
         LoadSprites();
         LoadInnerBlockToQueue();
         LoadInnerSticksToQueue();
-        heroStartPos = (Vector2)hero.transform.position;
-        decorStartPos = (Vector2)decor.transform.position;
+        heroStartPos = hero.transform.position;
+        decorStartPos = decor.transform.position;
         //start at true place
         GoToMainMenu();
 
@@ -391,7 +391,7 @@ public class BlockGenerator : MonoBehaviour
                     // once the score reaches growStickStepsFromMinToMax, because Lerp clamps t to
                     // 1; e.g. score 15 of 30 steps gives the midpoint.
                     float time = Mathf.Lerp(growStickEveryNSecMin, growStickEveryNSecMax,
-                        (float)Statistic.statistic.Score / (float)growStickStepsFromMinToMax);
+                        (float)Statistic.statistic.Score / growStickStepsFromMinToMax);
                     audioSource.Play();
                     // GrowStick repeats until CancelGrowingStick cancels it on the second tap.
                     InvokeRepeating("GrowStick", 0, time);

@@ -29,7 +29,7 @@ public static class Lang {
 
         m_Strings = new Dictionary<string, string>();
 
-        XmlElement elemLang = (XmlElement) xmlFile.DocumentElement[lang];
+        XmlElement elemLang = xmlFile.DocumentElement[lang];
         if (elemLang != null) {
             foreach (XmlElement elem in elemLang.ChildNodes) {
                 m_Strings[elem.GetAttribute("name")] = elem.InnerText;

@@ -36,7 +36,7 @@ public class ReSkinAnimation : MonoBehaviour {
 			var		spriteRenderer = renderers [i];
 			// Assumes the animation frames are authored for character 0; a sprite whose name lacks
 			// "Character_0" keeps its name and is left unchanged. A null sprite would throw here.
-			var		spriteName = spriteRenderer.sprite.name.Replace(string.Format("Character_0"), string.Format("Character_{0}", characterId));
+			var		spriteName = spriteRenderer.sprite.name.Replace("Character_0", string.Format("Character_{0}", characterId));
 			var		toApply = System.Array.Find < Sprite > (sprites, (item) => item.name == spriteName);
 			// No matching frame in the sheet means the original sprite stays, so a missing frame
 			// shows character 0 rather than nothing.

@@ -134,8 +134,7 @@ public class TaskManager : MonoBehaviour {
 			return;
 		}
 
-		var instace = Instantiate<Task>(task).gameObject;
-		instace.transform.parent = field.transform;
+		Instantiate(task).transform.parent = field.transform;
 
 		// With reward 10, the label ends in a yellow "+10".
 		field.GetComponentInChildren<Text>().text = string.Format("{0} <color=\"#FFD952\">+{1}</color>", task.Description, task.Reward);

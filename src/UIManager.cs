@@ -92,7 +92,7 @@ public class UIManager : MonoBehaviour {
     private void Start () {
         // Read after Awake's SetLanguage; if the stored language was missing from the XML,
         // CurrentLang keeps its previous value.
-        isRussian = (Lang.CurrentLang == GameLanguages.Russian) ? true : false;
+        isRussian = Lang.CurrentLang == GameLanguages.Russian;
 
         // The button shows the language a tap will switch to, not the current one.
         if (isRussian)
