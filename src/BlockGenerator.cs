@@ -519,15 +519,15 @@ public class BlockGenerator : MonoBehaviour
 
                     // The stick tip x is its pivot x plus its length (x scale), since the stick
                     // pivots at its left end after rotation.
-                    float stickScale = stick.transform.position.x + stick.transform.localScale.x;
+                    float stickTipX = stick.transform.position.x + stick.transform.localScale.x;
                     //behaviour based on current score position
-                    if (stickScale >= blockTo.transform.position.x &&
-                        stickScale <= (blockTo.transform.position.x + blockTo.GetTopSprite().rect.width))
+                    if (stickTipX >= blockTo.transform.position.x &&
+                        stickTipX <= (blockTo.transform.position.x + blockTo.GetTopSprite().rect.width))
                     //on block
                     {
                         posToMoveHero = new Vector2(blockTo.transform.position.x + blockTo.GetTopSprite().rect.width / 2, hero.transform.position.y); //center of first top block
                         //check for perfect tap
-                        if (stickScale == blockTo.transform.position.x || stickScale == blockTo.transform.position.x + blockTo.GetTopSprite().rect.width) //on right/left edge
+                        if (stickTipX == blockTo.transform.position.x || stickTipX == blockTo.transform.position.x + blockTo.GetTopSprite().rect.width) //on right/left edge
                         {
                             combo = 0;
                             if (ResetCombo != null)
@@ -546,8 +546,8 @@ public class BlockGenerator : MonoBehaviour
                             // A tip within 1 unit of the block centre is perfect; each one in a
                             // row adds one to combo and pays combo coins, e.g. three in a row pay
                             // 1+2+3.
-                            if (stickScale >= blockTo.transform.position.x + blockTo.GetTopSprite().rect.width / 2 - 1 &&
-                                stickScale <= blockTo.transform.position.x + blockTo.GetTopSprite().rect.width / 2 + 1) //in the centre!
+                            if (stickTipX >= blockTo.transform.position.x + blockTo.GetTopSprite().rect.width / 2 - 1 &&
+                                stickTipX <= blockTo.transform.position.x + blockTo.GetTopSprite().rect.width / 2 + 1) //in the centre!
                             {
                                 //increase combo!!!!
                                 combo++;

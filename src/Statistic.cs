@@ -128,12 +128,12 @@ public class Statistic
         {
             path = Path.Combine(Application.persistentDataPath, "statistic.xml");
         }
-        XmlSerializer bf = new XmlSerializer(typeof(Statistic));
+        XmlSerializer serializer = new XmlSerializer(typeof(Statistic));
         // FileMode.Create truncates an existing file, so a failed Serialize can leave a partial
         // file.
         using (FileStream fs = new FileStream(path, FileMode.Create))
         {
-            bf.Serialize(fs, _statistic);
+            serializer.Serialize(fs, _statistic);
         }
         Debug.Log(path);
     }
@@ -143,10 +143,10 @@ public class Statistic
         {
             path = Path.Combine(Application.persistentDataPath, "statistic.xml");
         }
-        XmlSerializer bf = new XmlSerializer(typeof(Statistic));
+        XmlSerializer serializer = new XmlSerializer(typeof(Statistic));
         using (FileStream fs = new FileStream(path, FileMode.Open))
         {
-            Statistic statisticCopy = bf.Deserialize(fs) as Statistic;
+            Statistic statisticCopy = serializer.Deserialize(fs) as Statistic;
             if (statisticCopy != null)
             {
                 Debug.Log(statisticCopy.MaxScore);

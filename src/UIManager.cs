@@ -70,7 +70,7 @@ public class UIManager : MonoBehaviour {
     /// <summary>
     /// Starts far in the past so the first menu return can already show an ad.
     /// </summary>
-    private float timeSinceLastFullAdShow = -1000.0f;
+    private float lastFullAdShowTime = -1000.0f;
 
     /// <summary>
     /// Slides the bottom panel away and hides the banner, which is only made when ads were on at
@@ -325,9 +325,9 @@ public class UIManager : MonoBehaviour {
 
         // Checks elapsed fixed time against the interval, then whether an ad has loaded.
         if (!Statistic.statistic.IsAdvertisementDisabled
-            && Time.fixedTime - timeSinceLastFullAdShow > timeToShowAdAgain
+            && Time.fixedTime - lastFullAdShowTime > timeToShowAdAgain
             && interstitialAd.IsLoaded()) {
-            timeSinceLastFullAdShow = Time.fixedTime;
+            lastFullAdShowTime = Time.fixedTime;
             interstitialAd.Show();
         }
     }
